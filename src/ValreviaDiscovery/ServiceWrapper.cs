@@ -1,0 +1,23 @@
+using System.ServiceModel;
+
+namespace ValreviaDiscovery
+{
+    /// <summary>
+    /// Opens a channel of contract T to the remote service at net.tcp://valueA:valueB/, where
+    /// valueA is the server's host and valueB its port. The contract is sessionful, hence net.tcp.
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
+            Channel = factory.CreateChannel();
+        }
+
+        /// <summary>
+        /// The factory's proxy; it also implements IClientChannel.
+        /// </summary>
+        public T Channel { get; private set; }
+    }
+}

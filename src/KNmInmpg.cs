@@ -563,16 +563,20 @@ namespace KNmInmpgBD
         #endregion Metodos Programa
 
         /// <summary>
-        /// Replaces the channel and stores the values so a later reconnect reaches the same
-        /// endpoint.
+        /// Replaces the channel, aborting the previous one, and stores the values so a later
+        /// reconnect reaches the same endpoint.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
 
-
+            ServiceReference.IKNmInmpgWCF anterior = com;
             com = new ServiceWrapper<ServiceReference.IKNmInmpgWCF>(valueA, valueB).Channel;
+            if (anterior != null)
+            {
+                ((IClientChannel)anterior).Abort();
+            }
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

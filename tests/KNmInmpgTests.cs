@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KNmInmpgBD;
@@ -196,12 +197,14 @@ namespace Tests
             string errorLogin;
             rechazado.ProgramLogin(new object[] { "", "clave" }, out datos, out errorLogin);
             var execute = Conectar("dora");
+            var anterior = (ICommunicationObject)typeof(KNmInmpg).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sql);
             Reiniciar();
 
             object filas;
             string error;
             Assert.Equal(1, sql.EjecutarSQL(new object[] { "SELECT 1" }, out filas, out error));
             Assert.Contains("ProgramLogin { ana, clave }", salida.ToString());
+            Assert.Equal(CommunicationState.Closed, anterior.State);
 
             int errores;
             object owner = null;

@@ -5,6 +5,7 @@ namespace ValreviaDiscovery
     /// <summary>
     /// Opens a channel of contract T to the remote service at net.tcp://valueA:valueB/, where
     /// valueA is the server's host and valueB its port. The contract is sessionful, hence net.tcp.
+    /// The factory is released when its channel closes or is aborted.
     /// </summary>
     public class ServiceWrapper<T>
     {
@@ -13,6 +14,7 @@ namespace ValreviaDiscovery
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
                 new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
             Channel = factory.CreateChannel();
+            ((ICommunicationObject)Channel).Closed += (sender, e) => factory.Abort();
         }
 
         /// <summary>

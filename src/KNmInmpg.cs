@@ -118,7 +118,7 @@ namespace KNmInmpgBD
             }
 
             object[] ArrayParams;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 ArrayParams = (object[])Params;
             }
@@ -188,8 +188,7 @@ namespace KNmInmpgBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var intentar_RetVal = com.AS_DataRequest(ProviderName, ArrayData);
-                return intentar_RetVal;  
+                return com.AS_DataRequest(ProviderName, ArrayData);
             }
             catch (TimeoutException Err)
             {
@@ -214,8 +213,7 @@ namespace KNmInmpgBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var intentar_RetVal = com.AS_GetProviderNames();
-                return intentar_RetVal;    
+                return com.AS_GetProviderNames();
             }
             catch (TimeoutException Err)
             {
@@ -240,8 +238,7 @@ namespace KNmInmpgBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var intentar_RetVal = com.AS_GetParams(ProviderName, ref OwnerData);
-                return intentar_RetVal;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException Err)
             {
@@ -267,8 +264,7 @@ namespace KNmInmpgBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var intentar_RetVal = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return intentar_RetVal;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException Err)
             {
@@ -471,8 +467,7 @@ namespace KNmInmpgBD
             try
             {
                 object[] ayIN = (object[])pDataIN;
-                int inte_retorno = com.GenerarRMT(ayIN);
-                return inte_retorno;
+                return com.GenerarRMT(ayIN);
             }
             catch (FaultException Err)
             {

@@ -535,20 +535,20 @@ namespace KNmInmpgBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] ayIN1 = (object[])pDataIN;
-                object[] ayOut1;
-                int inte_retorno1 = com.EjecutarSQL(ayIN1, out ayOut1, out pStError);
-                pDataOUT = ayOut1;
-                return inte_retorno1;
+                object[] ayIN = (object[])pDataIN;
+                object[] ayOut;
+                int inte_retorno = com.EjecutarSQL(ayIN, out ayOut, out pStError);
+                pDataOUT = ayOut;
+                return inte_retorno;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] ayIN2 = (object[])pDataIN;
-                object[] ayOut2;
-                int inte_retorno2 = com.EjecutarSQL(ayIN2, out ayOut2, out pStError);
-                pDataOUT = ayOut2;
-                return inte_retorno2;
+                object[] ayIN = (object[])pDataIN;
+                object[] ayOut;
+                int inte_retorno = com.EjecutarSQL(ayIN, out ayOut, out pStError);
+                pDataOUT = ayOut;
+                return inte_retorno;
             }
             catch (Exception Err)
             {

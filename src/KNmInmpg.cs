@@ -32,7 +32,7 @@ namespace KNmInmpgBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -50,8 +50,8 @@ namespace KNmInmpgBD
         /// <summary>
         /// Endpoint values from Set_Appserver, kept for reconnecting.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         #region Metodos Appserver
         /// <summary>
@@ -563,8 +563,8 @@ namespace KNmInmpgBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
 
             ServiceReference.IKNmInmpgWCF anterior = com;
             com = new ServiceWrapper<ServiceReference.IKNmInmpgWCF>(valueA, valueB).Channel;

@@ -3,16 +3,16 @@ using System.ServiceModel;
 namespace ValreviaDiscovery
 {
     /// <summary>
-    /// Opens a channel of contract T to the remote service at net.tcp://valueA:valueB/, where
-    /// valueA is the server's host and valueB its port. The contract is sessionful, hence net.tcp.
+    /// Opens a channel of contract T to the remote service at net.tcp://host:port/. The contract
+    /// is sessionful, hence net.tcp.
     /// The factory is released when its channel closes or is aborted.
     /// </summary>
     public class ServiceWrapper<T>
     {
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/"));
             Channel = factory.CreateChannel();
             ((ICommunicationObject)Channel).Closed += (sender, e) => factory.Abort();
         }
